@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace Doodle.Escape.UI
 {
@@ -76,6 +77,80 @@ namespace Doodle.Escape.UI
         private static TouchCollection previousTouchState;
         public static List<GestureSample> Gestures { get; set; }
 
+        #region Desktop Mouse and Escape
+
+        // A desktop has no touch screen and no Back key, and MonoGame makes no gestures from the
+        // mouse. A click can be shorter than a frame, so SDL's events are read as SDL queues them.
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        private delegate int SdlEventWatch(IntPtr userData, IntPtr sdlEvent);
+
+        [DllImport("libSDL2-2.0.so.0", CallingConvention = CallingConvention.Cdecl)]
+        private static extern void SDL_AddEventWatch(SdlEventWatch watch, IntPtr userData);
+
+        // Held in a field so that it lives as long as SDL may call it.
+        private static readonly SdlEventWatch eventWatch = WatchEvents;
+
+        private const int SdlKeyDown = 0x300;
+        private const int SdlMouseButtonDown = 0x401;
+        private const int SdlMouseButtonUp = 0x402;
+        private const int SdlEscape = 27;
+        private const int SdlLeftButton = 1;
+
+        /// <summary>
+        /// A release that has moved less than this from the press, in pixels on each axis, is a tap.
+        /// </summary>
+        private const float TapDistance = 10;
+        /// <summary>
+        /// A drag released within this time of its press is a flick.
+        /// </summary>
+        private static readonly TimeSpan FlickTime = TimeSpan.FromSeconds(0.2);
+
+        private static Vector2 mousePressPosition;
+        private static TimeSpan mousePressTime;
+        // What the mouse and Escape did since the last Update, handed on by Update.
+        private static readonly List<GestureSample> mouseGestures = new List<GestureSample>();
+        private static bool escapeQueued;
+        private static bool escapePressed;
+
+        /// <summary>
+        /// Reads one SDL event. A left click becomes a Tap at the press point; a press, move and
+        /// release becomes a HorizontalDrag or VerticalDrag along the larger axis, with Delta on
+        /// that axis only, at the release point, or a Flick of that kind, at zero as on the phone,
+        /// when released within FlickTime. Escape counts when it goes down, not as it repeats.
+        /// </summary>
+        internal static int WatchEvents(IntPtr userData, IntPtr sdlEvent)
+        {
+            // The layouts of SDL_KeyboardEvent and SDL_MouseButtonEvent.
+            int type = Marshal.ReadInt32(sdlEvent);
+            TimeSpan time = TimeSpan.FromMilliseconds((uint)Marshal.ReadInt32(sdlEvent, 4));
+            if (type == SdlKeyDown && Marshal.ReadByte(sdlEvent, 13) == 0 && Marshal.ReadInt32(sdlEvent, 20) == SdlEscape)
+            {
+                escapeQueued = true;
+            }
+            else if ((type == SdlMouseButtonDown || type == SdlMouseButtonUp) && Marshal.ReadByte(sdlEvent, 16) == SdlLeftButton)
+            {
+                Vector2 position = new Vector2(Marshal.ReadInt32(sdlEvent, 20), Marshal.ReadInt32(sdlEvent, 24));
+                Vector2 delta = position - mousePressPosition;
+                bool horizontal = Math.Abs(delta.X) >= Math.Abs(delta.Y);
+                Vector2 axisDelta = horizontal ? new Vector2(delta.X, 0) : new Vector2(0, delta.Y);
+                if (type == SdlMouseButtonDown)
+                {
+                    mousePressPosition = position;
+                    mousePressTime = time;
+                }
+                else if (Math.Abs(delta.X) < TapDistance && Math.Abs(delta.Y) < TapDistance)
+                    mouseGestures.Add(new GestureSample(GestureType.Tap, time, mousePressPosition, Vector2.Zero, Vector2.Zero, Vector2.Zero));
+                else if (time - mousePressTime <= FlickTime)
+                    mouseGestures.Add(new GestureSample(GestureType.Flick, time, Vector2.Zero, Vector2.Zero, axisDelta, Vector2.Zero));
+                else
+                    mouseGestures.Add(new GestureSample(horizontal ? GestureType.HorizontalDrag : GestureType.VerticalDrag,
+                        time, position, Vector2.Zero, axisDelta, Vector2.Zero));
+            }
+            return 1;
+        }
+
+        #endregion
+
         /// <summary>
         /// Checks if the back button on the window phone is pressed.
         /// </summary>
@@ -83,7 +158,7 @@ namespace Doodle.Escape.UI
         private static bool IsBackPressed()
         {
             GamePadState pad = GamePad.GetState(PlayerIndex.One);
-            return pad.Buttons.Back == ButtonState.Pressed;
+            return pad.Buttons.Back == ButtonState.Pressed || escapePressed;
         }
 
         /// <summary>
@@ -247,6 +322,7 @@ namespace Doodle.Escape.UI
             ResetActionMaps();
 
             Gestures = new List<GestureSample>();
+            SDL_AddEventWatch(eventWatch, IntPtr.Zero);
         }
 
         public static void Update()
@@ -263,6 +339,11 @@ namespace Doodle.Escape.UI
                 GestureSample sample = TouchPanel.ReadGesture();
                 Gestures.Add(sample);
             }
+
+            Gestures.AddRange(mouseGestures);
+            mouseGestures.Clear();
+            escapePressed = escapeQueued;
+            escapeQueued = false;
         }
         
         public static bool IsButtonClicked(Rectangle positions)
