@@ -88,6 +88,8 @@ namespace Doodle.Escape.UI
             {
                 // Saves before sending so what is sent matches what is stored.
                 CreatorIsolatedStorage.write(_creator.Tiles, Level);
+                // A new level now has its own number, so later saves overwrite it.
+                if (_level == 0) _level = CreatorIsolatedStorage.NumberOfLevels - 1;
                 _creator.Send();
             }
             else

@@ -65,10 +65,10 @@ namespace Doodle.Escape.UI.Models
 
         public static bool Flush()
         {
-            _numberOfLevels = 0;
+            _numberOfLevels = 1;
 
-            // Persists 1, meaning no levels, while the in-memory count becomes 0. Existing
-            // userLevel files are left on disk and get overwritten by later saves.
+            // Persists 1, meaning no levels, as the count in memory is. Existing userLevel files
+            // are left on disk and get overwritten by later saves.
             return ExtensionMethods.Write<int>(1, _numberOfLevelsLocation);
         }
 
