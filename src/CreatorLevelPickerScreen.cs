@@ -11,9 +11,9 @@ namespace Doodle.Escape.UI
     /// </summary>
     public class CreatorLevelPickerScreen : GameScreen
     {
-        // Three rows of seven squares, as on the level picker.
-        private const int RowLength = 7;
-        private const int LevelsPerPage = 21;
+        // Three rows of eight squares, as on the level picker.
+        private const int RowLength = 8;
+        private const int LevelsPerPage = 24;
 
         private readonly string _screenName;
         private int _pageNumber;

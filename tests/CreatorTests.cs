@@ -58,6 +58,7 @@ namespace Doodle.Escape.UI.Tests
                     editor.HandleInput();
                     Assert.True(editor.IsExiting);
                     Assert.Equal(2, CreatorIsolatedStorage.NumberOfLevels);
+                    Assert.Equal(2, ExtensionMethods.Read<int>("numberoflevels.txt"));
 
                     InputManager.Update();
                     Tap(162, 112);
@@ -132,6 +133,7 @@ namespace Doodle.Escape.UI.Tests
                 tiles[3, 3].TextureValue = 1;
                 CreatorIsolatedStorage.write(tiles, 0);
                 Assert.Equal(2, CreatorIsolatedStorage.NumberOfLevels);
+                Assert.Equal(2, ExtensionMethods.Read<int>("numberoflevels.txt"));
                 Assert.Equal("#", CreatorIsolatedStorage.read(1)[3, 3].TextureString);
             });
         }

@@ -41,10 +41,12 @@ namespace Doodle.Escape.UI.Tests
 
         private static void StartGame()
         {
-            // The test run has a store of its own: start from no progress and no saved screens.
+            // The test run has a store of its own: start from no progress and no saved screens, with
+            // the count of created levels that clearing data leaves.
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
                 foreach (var name in store.GetFileNames("*"))
                     store.DeleteFile(name);
+            ExtensionMethods.Write(1, "numberoflevels.txt");
             game = new TestGame();
             game.RunOneFrame();
         }

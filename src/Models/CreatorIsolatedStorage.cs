@@ -77,11 +77,14 @@ namespace Doodle.Escape.UI.Models
             try
             {
                 System.IO.IsolatedStorage.IsolatedStorageFile storageFile = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication();
-                System.IO.IsolatedStorage.IsolatedStorageFileStream reader = storageFile.OpenFile(fileName, System.IO.FileMode.Open);
-                System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(int));
-                // Set once the file opens, before its contents are parsed.
-                _dataLoaded = true;
-                return (int)serializer.Deserialize(reader);
+                // Closed after the read, or the next save of the count could not open the file.
+                using (System.IO.IsolatedStorage.IsolatedStorageFileStream reader = storageFile.OpenFile(fileName, System.IO.FileMode.Open))
+                {
+                    System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(int));
+                    // Set once the file opens, before its contents are parsed.
+                    _dataLoaded = true;
+                    return (int)serializer.Deserialize(reader);
+                }
             }
             catch
             {
