@@ -114,9 +114,22 @@ namespace Doodle.Escape.UI.Tests
         /// </summary>
         public static void Move(Level level, Vector2 movement)
         {
+            TapArrow(movement);
+            level.Update();
+        }
+
+        public static void TapArrow(Vector2 movement)
+        {
             int slot = Enumerable.Range(0, 4).Single(i => PositionManager.ControlMovements[Settings.Controls[i]] == movement);
             Tap(PositionManager.ControlPositions[slot]);
-            level.Update();
+        }
+
+        /// <summary>
+        /// The movement of a step written as U, D, L or R.
+        /// </summary>
+        public static Vector2 Step(char step)
+        {
+            return step == 'U' ? Up : step == 'D' ? Down : step == 'L' ? Left : Right;
         }
 
         /// <summary>

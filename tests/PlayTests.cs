@@ -160,7 +160,7 @@ namespace Doodle.Escape.UI.Tests
                 {
                     Level level = LevelOf(7, rows);
                     foreach (char step in route)
-                        Move(level, step == 'R' ? Right : step == 'D' ? Down : Up);
+                        Move(level, Step(step));
                     Assert.True(level.ReachedExit);
                 }
                 Assert.Equal(4, IsolatedStorage.BestMovesNumber(7));
@@ -185,6 +185,37 @@ namespace Doodle.Escape.UI.Tests
                     .Select(level => Enumerable.Range(0, 3).Count(star => Shows(pixels, TextureManager.Star, 32 + 95 * level + 25 * star + 10, 162)))
                     .ToArray();
                 Assert.Equal(new[] { 3, 2, 1, 0 }, stars);
+            });
+        }
+
+        [Fact]
+        public void FinishingLevelThirtyCompletesTheGame()
+        {
+            Run(() =>
+            {
+                Settings.SetSetting("gesture", false);
+                Guide.SimulateTrialMode = false;
+                try
+                {
+                    var play = new NewGameScreen { LevelIndex = 28 };
+                    play.LoadNextLevel();
+                    Screens.AddScreen(play);
+                    // Enemies stand still while the level is not drawn.
+                    foreach (char step in "DDDDRRRUURRURRURRRDDRRURD")
+                    {
+                        TapArrow(Step(step));
+                        play.HandleInput();
+                    }
+                    // "(for now...)" stands under "Game Complete!", and the screen then closes.
+                    Assert.Contains(Render(play).Skip(288 * 800).Take(40 * 800), pixel => pixel == FontManager.FeedBackSmallColor);
+                    Render(play, 2.1);
+                    play.HandleInput();
+                    Assert.True(play.IsExiting);
+                }
+                finally
+                {
+                    Guide.SimulateTrialMode = true;
+                }
             });
         }
 
