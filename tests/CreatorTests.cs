@@ -54,6 +54,10 @@ namespace Doodle.Escape.UI.Tests
                     editor.HandleInput();
                     Tap(Cell(1, 1));
                     editor.HandleInput();
+                    // Sent, then saved on Back: one level, not two.
+                    Tap(480, 450);
+                    editor.HandleInput();
+                    Assert.Contains("Subject: Doodle Escape - Created Level\n\n................\n.1..............", Output(editor.HandleInput).Replace("\r", ""));
                     Back();
                     editor.HandleInput();
                     Assert.True(editor.IsExiting);

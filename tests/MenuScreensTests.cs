@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Doodle.Escape.UI.Models;
 using Microsoft.Xna.Framework;
@@ -17,8 +18,8 @@ namespace Doodle.Escape.UI.Tests
             {
                 var help = new HelpScreen();
                 Screens.AddScreen(help);
-                Texture2DShown left = () => Shows(Render(help), TextureManager.GameContols[3], 50, 450);
-                Texture2DShown right = () => Shows(Render(help), TextureManager.GameContols[1], 745, 450);
+                Func<bool> left = () => Shows(Render(help), TextureManager.GameContols[3], 50, 450);
+                Func<bool> right = () => Shows(Render(help), TextureManager.GameContols[1], 745, 450);
                 Assert.False(left());
                 Assert.True(right());
 
@@ -38,8 +39,6 @@ namespace Doodle.Escape.UI.Tests
                 Assert.True(right());
             });
         }
-
-        private delegate bool Texture2DShown();
 
         [Fact]
         public void AboutsFeedbackButtonComposesTheMail()
@@ -182,7 +181,7 @@ namespace Doodle.Escape.UI.Tests
                 IsolatedStorage.LoadData();
                 var picker = new LevelPickerScreen();
                 Screens.AddScreen(picker);
-                Texture2DShown left = () => Shows(Render(picker), TextureManager.GameContols[3], 50, 450);
+                Func<bool> left = () => Shows(Render(picker), TextureManager.GameContols[3], 50, 450);
                 Assert.False(left());
                 Swipe(GestureType.Flick, -80, 0);
                 picker.HandleInput();

@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 using static Doodle.Escape.UI.Tests.GameHost;
 
@@ -17,6 +19,27 @@ namespace Doodle.Escape.UI.Tests
                 Assert.Equal(800, RunningGame.GraphicsDevice.PresentationParameters.BackBufferWidth);
                 Assert.Equal(480, RunningGame.GraphicsDevice.PresentationParameters.BackBufferHeight);
                 Assert.IsType<MainMenuScreen>(Assert.Single(Screens.GetScreens()));
+            });
+        }
+
+        [Fact]
+        public void EscapeOnTheMainMenuStopsTheMusicAndEndsTheGame()
+        {
+            Run(() =>
+            {
+                bool exiting = false;
+                // Cancelled, so that the other tests keep the game.
+                EventHandler<ExitingEventArgs> keep = (sender, args) => { exiting = true; args.Cancel = true; };
+                RunningGame.Exiting += keep;
+                var menu = new MainMenuScreen();
+                Screens.AddScreen(menu);
+                Back();
+                menu.HandleInput();
+                RunningGame.RunOneFrame();
+                RunningGame.Exiting -= keep;
+                Assert.DoesNotContain(menu, Screens.GetScreens());
+                Assert.Equal(MediaState.Stopped, MediaPlayer.State);
+                Assert.True(exiting);
             });
         }
 
