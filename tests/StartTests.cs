@@ -66,10 +66,9 @@ namespace Doodle.Escape.UI.Tests
                 Assert.Equal(new Vector2(160, 120), gestures[1].Position);
                 Assert.Equal(new Vector2(60, 0), gestures[1].Delta);
                 Assert.Equal(new Vector2(0, -60), gestures[2].Delta);
+                // A flick up neither turns a page nor moves the player; a slow drag up does.
                 Assert.False(InputManager.IsActionTriggered(InputManager.Action.PageRight));
                 Assert.False(InputManager.IsActionTriggered(InputManager.Action.MoveCharacterUp));
-
-                // A vertical drag moves the player up; the flick on the same axis turns no page.
                 SdlEvent(0x401, 5000, 0, 1, 100, 100);
                 SdlEvent(0x402, 5400, 0, 1, 110, 20);
                 InputManager.Update();
