@@ -1,7 +1,6 @@
 using System.Linq;
 using Doodle.Escape.UI.Models;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 using static Doodle.Escape.UI.Tests.GameHost;
 
@@ -37,8 +36,7 @@ namespace Doodle.Escape.UI.Tests
         {
             Run(() =>
             {
-                Guide.SimulateTrialMode = false;
-                try
+                AsFullGame(() =>
                 {
                     CreatorIsolatedStorage.Flush();
                     var playPicker = new PlayPickerScreen();
@@ -70,11 +68,7 @@ namespace Doodle.Escape.UI.Tests
                     var reopened = Assert.IsType<CreateGameScreen>(Screens.GetScreens().Last());
                     Assert.Equal(1, reopened.Level);
                     Assert.Equal("1", CreatorIsolatedStorage.read(1)[1, 1].TextureString);
-                }
-                finally
-                {
-                    Guide.SimulateTrialMode = true;
-                }
+                });
             });
         }
 

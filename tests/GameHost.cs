@@ -9,6 +9,7 @@ using System.Threading;
 using Doodle.Escape.UI;
 using Doodle.Escape.UI.Models;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
@@ -153,6 +154,16 @@ namespace Doodle.Escape.UI.Tests
             try { action(); }
             finally { Console.SetOut(original); }
             return output.ToString();
+        }
+
+        /// <summary>
+        /// Runs the action behind the trial gate, as the full game would.
+        /// </summary>
+        public static void AsFullGame(Action action)
+        {
+            Guide.SimulateTrialMode = false;
+            try { action(); }
+            finally { Guide.SimulateTrialMode = true; }
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Doodle.Escape.UI.Models;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 using static Doodle.Escape.UI.Tests.GameHost;
@@ -158,18 +157,13 @@ namespace Doodle.Escape.UI.Tests
                 picker.HandleInput();
                 Assert.Same(picker, Screens.GetScreens().Last());
 
-                Guide.SimulateTrialMode = false;
-                try
+                AsFullGame(() =>
                 {
                     picker.HandleInput();
                     Tap(542, 112);
                     picker.HandleInput();
                     Assert.Equal(5, Assert.IsType<NewGameScreen>(Screens.GetScreens().Last()).LevelIndex);
-                }
-                finally
-                {
-                    Guide.SimulateTrialMode = true;
-                }
+                });
             });
         }
 

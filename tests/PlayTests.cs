@@ -194,8 +194,7 @@ namespace Doodle.Escape.UI.Tests
             Run(() =>
             {
                 Settings.SetSetting("gesture", false);
-                Guide.SimulateTrialMode = false;
-                try
+                AsFullGame(() =>
                 {
                     var play = new NewGameScreen { LevelIndex = 28 };
                     play.LoadNextLevel();
@@ -211,11 +210,7 @@ namespace Doodle.Escape.UI.Tests
                     Render(play, 2.1);
                     play.HandleInput();
                     Assert.True(play.IsExiting);
-                }
-                finally
-                {
-                    Guide.SimulateTrialMode = true;
-                }
+                });
             });
         }
 
