@@ -52,6 +52,12 @@ namespace Doodle.Escape.UI
                 _screenManager.AddScreen(new MainMenuScreen());
         }
 
+        protected override void UnloadContent()
+        {
+            TextureManager.UnloadContent();
+            FontManager.UnloadContent();
+        }
+
         protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             _screenManager.SerializeState();
