@@ -60,7 +60,15 @@ namespace Doodle.Escape.UI
                 int level = _pageNumber * LevelsPerPage + slot;
                 if (level < CreatorIsolatedStorage.NumberOfLevels && InputManager.IsButtonClicked(Square(slot)))
                 {
-                    ScreenManager.AddScreen(new CreateGameScreen { Level = level });
+                    // A saved level that cannot be read, such as one cut short by a close during a
+                    // write, is not opened, as a restored editor that cannot read its level closes.
+                    try
+                    {
+                        ScreenManager.AddScreen(new CreateGameScreen { Level = level });
+                    }
+                    catch
+                    {
+                    }
                     return;
                 }
             }

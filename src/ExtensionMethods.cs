@@ -55,7 +55,7 @@ namespace Doodle.Escape.UI
                 var store = IsolatedStorageFile.GetUserStoreForApplication();
                 // FileMode.Create truncates an existing file, so the old contents are replaced
                 // rather than merged.
-                var stream = store.OpenFile(fileName, FileMode.Create);
+                using var stream = store.OpenFile(fileName, FileMode.Create);
                 var ser = new XmlSerializer(typeof(T));
                 using (XmlWriter writer = XmlWriter.Create(stream, settings))
                 {
@@ -80,7 +80,7 @@ namespace Doodle.Escape.UI
             try
             {
                 var store = IsolatedStorageFile.GetUserStoreForApplication();
-                var stream = store.OpenFile(fileName, FileMode.Open);
+                using var stream = store.OpenFile(fileName, FileMode.Open);
                 var ser = new XmlSerializer(typeof(T));
                 T tmp = (T)ser.Deserialize(stream);
                 stream.Close();

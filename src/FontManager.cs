@@ -77,15 +77,15 @@ namespace Doodle.Escape.UI
 
         }
         /// <summary>
-        /// After this, MenuFonts returns null rather than an empty array, and LoadContent would
-        /// fail on it without a new array. The small feedback and about fonts are not cleared here.
+        /// After this, MenuFonts holds four empty slots until LoadContent fills them again. The
+        /// small feedback and about fonts are not cleared here.
         /// </summary>
         public static void UnloadContent()
         {
             _gameFont = null;
             _gameSmallFont = null;
             _feedbackFont = null;
-            _menuFonts = null;
+            Array.Clear(_menuFonts, 0, _menuFonts.Length);
         }
     }
 }

@@ -86,19 +86,20 @@ namespace Doodle.Escape.UI
                 {
 
                     XmlSerializer serializer = new XmlSerializer(typeof(int));
-                    // An empty stream gives 0, which closes the screen below instead of reloading.
-                    LevelIndex = reader.EndOfStream ? 0 : (int)serializer.Deserialize(reader);
+                    // An empty stream gives -1, which closes the screen below instead of reloading;
+                    // 0 is the first level.
+                    LevelIndex = reader.EndOfStream ? -1 : (int)serializer.Deserialize(reader);
                     
                 }
             }
             catch
             {
-                // After a failed read the code still reaches the index check below, so it exits
-                // again when the index is 0.
+                // After a failed read the index is -1 too, so the check below exits again.
+                LevelIndex = -1;
                 ExitScreen();
             }
 
-            if (LevelIndex == 0)
+            if (LevelIndex == -1)
             {
                 ExitScreen();
             }

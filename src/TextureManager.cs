@@ -349,7 +349,8 @@ namespace Doodle.Escape.UI
             GameTitle = null;
 
             //Picker
-            _gameControls = null;
+            // Emptied, not dropped, so that LoadContent can fill it again.
+            Array.Clear(_gameControls, 0, _gameControls.Length);
             _openLevel = null;
             _lockedLevel = null;
 
@@ -430,6 +431,9 @@ namespace Doodle.Escape.UI
             // Restores the back buffer. A lazy getter first used mid-frame runs this too, leaving
             // the back buffer bound rather than any target set before.
             graphics.SetRenderTarget(null);
+            // The image now lives in the render target, so the loaded texture and the batch go.
+            texture.Dispose();
+            spriteBatch.Dispose();
 
             return renderTarget;
             

@@ -26,7 +26,8 @@ namespace Doodle.Escape.UI.Tests
     {
         public class TestGame : PuzzleGame
         {
-            public void Close() { OnExiting(this, new ExitingEventArgs()); }
+            // As MonoGame closes a game: the screens are saved, then the content is unloaded.
+            public void Close() { OnExiting(this, new ExitingEventArgs()); UnloadContent(); }
             public void Start() { LoadContent(); }
         }
 

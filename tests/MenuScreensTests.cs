@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Doodle.Escape.UI.Models;
 using Microsoft.Xna.Framework;
@@ -163,6 +164,36 @@ namespace Doodle.Escape.UI.Tests
                     Tap(542, 112);
                     picker.HandleInput();
                     Assert.Equal(5, Assert.IsType<NewGameScreen>(Screens.GetScreens().Last()).LevelIndex);
+                });
+            });
+        }
+
+        [Fact]
+        public void SaveFilesCutShortByACloseDuringAWriteAreReadAsNoneSaved()
+        {
+            Run(() =>
+            {
+                AsFullGame(() =>
+                {
+                    CreatorIsolatedStorage.LoadData();
+                    CreatorIsolatedStorage.Flush();
+                    CreatorIsolatedStorage.write(CreatorIsolatedStorage.read(0), 0);
+                    using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+                        foreach (var name in new[] { "levelInformation.txt", "gesture.txt", "userLevel1.txt" })
+                            using (var writer = new StreamWriter(store.OpenFile(name, FileMode.Create)))
+                                writer.Write("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<LevelInformation>\n  <_bestNumberOfMoves>\n    <str");
+
+                    IsolatedStorage.TrialToFull();
+                    Assert.Equal(new[] { true, false }, IsolatedStorage.UnlockedLevels().Take(2));
+                    Settings.LoadSettings();
+                    Assert.False(Settings.IsGesturesOn);
+                    var picker = new CreatorLevelPickerScreen();
+                    Screens.AddScreen(picker);
+                    Tap(162, 112);
+                    picker.HandleInput();
+                    Assert.Same(picker, Screens.GetScreens().Last());
+                    Settings.SetSetting("gesture", false);
+                    IsolatedStorage.Flush();
                 });
             });
         }

@@ -33,7 +33,17 @@ namespace Doodle.Escape.UI.Models
                         using (var reader = new StreamReader(stream))
                         {
                             XmlSerializer serializer = new XmlSerializer(typeof(LevelInformation));
-                            LevelInformation temp = (reader.EndOfStream) ? new LevelInformation() : (LevelInformation)serializer.Deserialize(reader);
+                            LevelInformation temp;
+                            // A file that cannot be read, such as one cut short by a close during a
+                            // write, is read as all defaults too.
+                            try
+                            {
+                                temp = (reader.EndOfStream) ? new LevelInformation() : (LevelInformation)serializer.Deserialize(reader);
+                            }
+                            catch
+                            {
+                                temp = new LevelInformation();
+                            }
 
 
                             bool isTrail = Guide.IsTrialMode;

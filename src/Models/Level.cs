@@ -112,8 +112,8 @@ namespace Doodle.Escape.UI.Models
             _isCreatorLevel = true;
             LoadTiles(tiles);
             CreateControls();
-            // Creator levels go through LevelCreatorEnemy instead of EnemyLoadingSorter, which
-            // appends extra enemies that copy the patrol path of the last one.
+            // Creator levels go through LevelCreatorEnemy instead of EnemyLoadingSorter: the
+            // creator has one enemy kind, so cells that do not join its path become more enemies.
             LevelCreatorEnemy();
             UpdateHud();
         }
@@ -132,15 +132,16 @@ namespace Doodle.Escape.UI.Models
         }
 
         /// <summary>
-        /// Sorts the last enemy's path and, while that path is non-empty, appends a new enemy
-        /// number 0 with a copy of the same path, then recurses on the copy.
+        /// Sorts the last enemy's path and, while cells that did not join it are left in its bin,
+        /// appends a new enemy number 0 made of those cells, then recurses on it. Each new enemy
+        /// takes at least one of them, so the bins shrink and the recursion ends.
         /// </summary>
         private void LevelCreatorEnemy()
         {
             if (_enemies.Count > 0)
             {
-                // The next check reads the last enemy's path after sorting, so the recursion ends
-                // only once the last enemy's path has no points.
+                // The next check reads the last enemy's bin after sorting, so the recursion ends
+                // once every cell has joined a path.
                 _enemies[_enemies.Count-1].SortMovementBin();
                 //check that the last one isn't empty
                 if (_enemies[_enemies.Count-1].MovementBin.Count>0)
@@ -540,7 +541,7 @@ namespace Doodle.Escape.UI.Models
                     }
                 }
             }
-            else
+            else if (!Settings.IsGesturesOn)
             {
                 foreach (var control in _controls)
                 {

@@ -79,9 +79,17 @@ namespace Doodle.Escape.UI.Models
                         {
                             XmlSerializer xmlSerializer = new XmlSerializer(_defaultValues[i].GetType());
 
-                            // A missing or empty file gives the default. A file that is not valid
-                            // XML throws here, since this method catches nothing.
-                            object result = (fileReader.EndOfStream == true ? _defaultValues[i] : xmlSerializer.Deserialize(fileReader));
+                            // A missing or empty file gives the default, and so does one that
+                            // cannot be read, such as one cut short by a close during a write.
+                            object result;
+                            try
+                            {
+                                result = (fileReader.EndOfStream == true ? _defaultValues[i] : xmlSerializer.Deserialize(fileReader));
+                            }
+                            catch
+                            {
+                                result = _defaultValues[i];
+                            }
                             _values[i] = result;
                         }
                     }
