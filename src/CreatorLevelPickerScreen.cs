@@ -94,9 +94,9 @@ namespace Doodle.Escape.UI
             }
 
             if (_pageNumber != 0)
-                spriteBatch.Draw(TextureManager.GameContols[3], PositionManager.PageLeft, Color.White);
+                spriteBatch.Draw(TextureManager.GameControls[3], PositionManager.PageLeft, Color.White);
             if (_pageNumber < NumberOfPages - 1)
-                spriteBatch.Draw(TextureManager.GameContols[1], PositionManager.PageRight, Color.White);
+                spriteBatch.Draw(TextureManager.GameControls[1], PositionManager.PageRight, Color.White);
             spriteBatch.End();
         }
     }

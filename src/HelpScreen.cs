@@ -36,9 +36,9 @@ namespace Doodle.Escape.UI
 
             _helpTextures = TextureManager.HelpPages;
 
-            // Entries 3 and 1 of GameContols are the left and right arrow textures.
-            _controlLeft = TextureManager.GameContols[3];
-            _controlRight = TextureManager.GameContols[1];
+            // Entries 3 and 1 of GameControls are the left and right arrow textures.
+            _controlLeft = TextureManager.GameControls[3];
+            _controlRight = TextureManager.GameControls[1];
 
             updatePageString();
         }

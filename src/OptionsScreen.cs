@@ -32,7 +32,7 @@ namespace Doodle.Escape.UI
         private bool _isGesturesOn;
         /// <summary>
         /// Holds one action index from 0 to 3 per touch button, used to pick a texture from
-        /// TextureManager.GameContols.
+        /// TextureManager.GameControls.
         /// </summary>
         private int[] _controlsOrder;
         private bool _isDataCleared;
@@ -223,8 +223,8 @@ namespace Doodle.Escape.UI
             for (int i = 0; i < 4; i++)
             {
                 // Each slot draws the texture for the action it currently has, so every stored
-                // index must be a valid index into GameContols.
-                spriteBatch.Draw(TextureManager.GameContols[_controlsOrder[i]], _controls[i], Color.White);
+                // index must be a valid index into GameControls.
+                spriteBatch.Draw(TextureManager.GameControls[_controlsOrder[i]], _controls[i], Color.White);
             }
         }
         #endregion

@@ -85,7 +85,7 @@ namespace Doodle.Escape.UI
         /// Fixed four slots, filled by LoadContent in the order up, right, down, left.
         /// </summary>
         private static Texture2D[] _gameControls = new Texture2D[4];
-        public static Texture2D[] GameContols
+        public static Texture2D[] GameControls
         {
             get
             {

@@ -18,8 +18,8 @@ namespace Doodle.Escape.UI.Tests
             {
                 var help = new HelpScreen();
                 Screens.AddScreen(help);
-                Func<bool> left = () => Shows(Render(help), TextureManager.GameContols[3], 50, 450);
-                Func<bool> right = () => Shows(Render(help), TextureManager.GameContols[1], 745, 450);
+                Func<bool> left = () => Shows(Render(help), TextureManager.GameControls[3], 50, 450);
+                Func<bool> right = () => Shows(Render(help), TextureManager.GameControls[1], 745, 450);
                 Assert.False(left());
                 Assert.True(right());
 
@@ -206,7 +206,7 @@ namespace Doodle.Escape.UI.Tests
                 IsolatedStorage.LoadData();
                 var picker = new LevelPickerScreen();
                 Screens.AddScreen(picker);
-                Func<bool> left = () => Shows(Render(picker), TextureManager.GameContols[3], 50, 450);
+                Func<bool> left = () => Shows(Render(picker), TextureManager.GameControls[3], 50, 450);
                 Assert.False(left());
                 Swipe(GestureType.Flick, -80, 0);
                 picker.HandleInput();

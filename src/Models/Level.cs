@@ -71,7 +71,7 @@ namespace Doodle.Escape.UI.Models
         /// </summary>
         private readonly TimeSpan _timeToMove = new TimeSpan(0,0,0,0,100);
 
-        private readonly Texture2D[] _controlTextures = TextureManager.GameContols;
+        private readonly Texture2D[] _controlTextures = TextureManager.GameControls;
 
         #endregion
 
