@@ -42,10 +42,9 @@ Sam Carter";
         public override void LoadContent()
         {
             base.LoadContent();
-            float temp = FontManager.GameFont.MeasureString(_versionNumber).X;
             // Right-aligns the version text with a 5-pixel margin on an 800-pixel-wide screen: a
             // 100-pixel-wide string starts at x=695.
-            _versionNumberPosition = new Vector2(800 - (temp + 5), 5);
+            _versionNumberPosition = new Vector2(800 - (FontManager.GameFont.MeasureString(_versionNumber).X + 5), 5);
             _feedBackButton = TextureManager.FeedbackButton;
         }
 

@@ -79,7 +79,7 @@ namespace Doodle.Escape.UI
                 _pageNumber -= 1;
             }
 
-            if (InputManager.IsActionTriggered(Doodle.Escape.UI.InputManager.Action.PageLeft)
+            if (InputManager.IsActionTriggered(InputManager.Action.PageLeft)
                 && _pageNumber < _numberOfPages - 1)
             {
                 _pageNumber += 1;

@@ -275,7 +275,7 @@ namespace Doodle.Escape.UI
                 // fire on the same gesture.
                 GestureSample gesture = Gestures[Gestures.Count - 1];
                 if (gesture.GestureType == actionMap.PhoneInput.Type
-                    && gesture.GetDirection() == actionMap.PhoneInput.Direction && gesture.GetDirection() == actionMap.PhoneInput.Direction)
+                    && gesture.GetDirection() == actionMap.PhoneInput.Direction)
                 {
                     Gestures.Remove(gesture);
                     isPressed = true;
@@ -336,8 +336,7 @@ namespace Doodle.Escape.UI
             // Drain the whole queue so stale gestures do not spill into the next frame.
             while (TouchPanel.IsGestureAvailable)
             {
-                GestureSample sample = TouchPanel.ReadGesture();
-                Gestures.Add(sample);
+                Gestures.Add(TouchPanel.ReadGesture());
             }
 
             Gestures.AddRange(mouseGestures);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
@@ -128,7 +129,7 @@ namespace Doodle.Escape.UI
             _unLocked = new bool[NumberOfLevels];
         }
 
-        public override void Serialize(System.IO.Stream stream)
+        public override void Serialize(Stream stream)
         {
             base.Serialize(stream);
             // A failed write is ignored; the page then comes back as 0 or as it was on restore.
@@ -142,20 +143,18 @@ namespace Doodle.Escape.UI
             }
         }
 
-        public override void Deserialize(System.IO.Stream stream)
+        public override void Deserialize(Stream stream)
         {
             base.Deserialize(stream);
 
             try
             {
-                using (System.IO.StreamReader fileReader = new System.IO.StreamReader(stream))
+                using (StreamReader fileReader = new StreamReader(stream))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(Int32));
                     // An empty stream leaves the page at 0 rather than letting the serializer
                     // throw on no data.
-                    _pageNumber = (fileReader.EndOfStream ?
-                    _pageNumber = 0 :
-                    (Int32)serializer.Deserialize(fileReader));
+                    _pageNumber = fileReader.EndOfStream ? 0 : (Int32)serializer.Deserialize(fileReader);
                 }
             }
             catch

@@ -36,9 +36,8 @@ namespace Doodle.Escape.UI
 
         public NewGameScreen()
         {
-            // 3,000,000 ticks of 100 ns each is 0.3 seconds.
-            TransitionOnTime = TimeSpan.FromTicks(3000000);
-            TransitionOffTime = TimeSpan.FromTicks(3000000);
+            TransitionOnTime = TimeSpan.FromSeconds(.3);
+            TransitionOffTime = TimeSpan.FromSeconds(.3);
 
             _drawFeedBack = false;
             _drawDeath = false;

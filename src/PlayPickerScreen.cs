@@ -70,7 +70,7 @@ namespace Doodle.Escape.UI
                     Guide.BeginShowMessageBox("Full Game Only", "Click OK to purchase the full game.", new[] { "OK", "Cancel" }, 0, MessageBoxIcon.None, PuzzleGame.PurchaseFullGame, null);
                     return;
                 }
-                    ScreenManager.AddScreen(new CreatorLevelPickerScreen());
+                ScreenManager.AddScreen(new CreatorLevelPickerScreen());
             }
             // Both buttons are checked on each frame, so a tap on create and play together would
             // open both screens.

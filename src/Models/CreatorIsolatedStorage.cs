@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 
 namespace Doodle.Escape.UI.Models
@@ -76,11 +79,11 @@ namespace Doodle.Escape.UI.Models
         {
             try
             {
-                System.IO.IsolatedStorage.IsolatedStorageFile storageFile = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication();
+                IsolatedStorageFile storageFile = IsolatedStorageFile.GetUserStoreForApplication();
                 // Closed after the read, or the next save of the count could not open the file.
-                using (System.IO.IsolatedStorage.IsolatedStorageFileStream reader = storageFile.OpenFile(fileName, System.IO.FileMode.Open))
+                using (IsolatedStorageFileStream reader = storageFile.OpenFile(fileName, FileMode.Open))
                 {
-                    System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(int));
+                    XmlSerializer serializer = new XmlSerializer(typeof(int));
                     // Set once the file opens, before its contents are parsed.
                     _dataLoaded = true;
                     return (int)serializer.Deserialize(reader);

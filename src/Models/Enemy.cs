@@ -305,7 +305,7 @@ namespace Doodle.Escape.UI.Models
 
         public void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(_enemyTexture, new Microsoft.Xna.Framework.Rectangle((int)VectorPosition.X, (int)VectorPosition.Y, 50, 50), Color.White);
+            spriteBatch.Draw(_enemyTexture, new Rectangle((int)VectorPosition.X, (int)VectorPosition.Y, 50, 50), Color.White);
             _timeSpan += gameTime.ElapsedGameTime;
         }
     }

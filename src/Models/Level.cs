@@ -478,7 +478,7 @@ namespace Doodle.Escape.UI.Models
             _enemies.Add(new Enemy(_enemyNumber));
             _enemies[_enemies.Count-1].AddMovement(new Vector2(x,y));
 
-            return new Tile(null, TileCollision.Passable, 0, new Vector2(x, y) * Tile.Size + _gridStart); ;
+            return new Tile(null, TileCollision.Passable, 0, new Vector2(x, y) * Tile.Size + _gridStart);
         }
 
         private Tile LoadBoxTile(int x, int y)
@@ -486,7 +486,7 @@ namespace Doodle.Escape.UI.Models
             // Boxes are separate objects; the tile under them is passable floor.
             var newPosition = new Vector2(x * 50 + _gridStart.X, y * 50 + _gridStart.Y);
             _boxes.Add(new Box(newPosition));
-            return new Tile(null, TileCollision.Passable, 0, new Vector2(x, y) * Tile.Size + _gridStart); ;
+            return new Tile(null, TileCollision.Passable, 0, new Vector2(x, y) * Tile.Size + _gridStart);
         }
 
         #region Update
@@ -548,7 +548,7 @@ namespace Doodle.Escape.UI.Models
                     if (control.handleTouch())
                     {
                         CheckForCollisions(control.Movement);
-                    };
+                    }
                 }
             }
             #endregion Control Movement

@@ -84,7 +84,7 @@ namespace Doodle.Escape.UI.Models
                             object result;
                             try
                             {
-                                result = (fileReader.EndOfStream == true ? _defaultValues[i] : xmlSerializer.Deserialize(fileReader));
+                                result = (fileReader.EndOfStream ? _defaultValues[i] : xmlSerializer.Deserialize(fileReader));
                             }
                             catch
                             {
