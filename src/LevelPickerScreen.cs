@@ -229,7 +229,7 @@ namespace Doodle.Escape.UI
             _numberOfLevelsPerPage = _xWidth * _yHeight == 0 ? NumberOfLevels : _xWidth * _yHeight;
             // Rounds up: 30 levels at 3 rows of 7 gives 21 per page, so 30 / 21 = 1 with a
             // remainder and 2 pages.
-            _numberOfPages = ((30.0f % _numberOfLevelsPerPage == 0) ? NumberOfLevels / _numberOfLevelsPerPage : (NumberOfLevels / _numberOfLevelsPerPage) + 1);
+            _numberOfPages = ((NumberOfLevels % _numberOfLevelsPerPage == 0) ? NumberOfLevels / _numberOfLevelsPerPage : (NumberOfLevels / _numberOfLevelsPerPage) + 1);
         }
 
         private void createLevelNumberPositions()

@@ -139,11 +139,11 @@ namespace Doodle.Escape.UI
                 _drawFeedBack = true;
                 // 30 levels, indices 0 to 29, so index 29 is the last one and shows "Game
                 // Complete!".
-                if (LevelIndex + 1 < 30)
+                if (LevelIndex + 1 < LevelPickerScreen.NumberOfLevels)
                 {
                     _feedBackText = "Level Complete!";
                 }
-                else if (LevelIndex + 1 == 30)
+                else if (LevelIndex + 1 == LevelPickerScreen.NumberOfLevels)
                 {
                     _feedBackText = "Game Complete!";
                 }
@@ -168,14 +168,14 @@ namespace Doodle.Escape.UI
             if (_gameTime > _feedBackDisplayLength && _drawFeedBack)
             {
                 //still in the game
-                if (LevelIndex + 1 < 30)
+                if (LevelIndex + 1 < LevelPickerScreen.NumberOfLevels)
                 {
                     _gameTime = TimeSpan.Zero;
                     _drawFeedBack = false;
                     LoadNextLevel();
                 }
                 //you have finished the game!
-                else if (LevelIndex + 1 == 30)
+                else if (LevelIndex + 1 == LevelPickerScreen.NumberOfLevels)
                 {
                     ExitScreen();
                     return;
@@ -221,7 +221,7 @@ namespace Doodle.Escape.UI
 
                 // Setting the last index makes the feedback path close the screen after 2 seconds,
                 // with no stars drawn.
-                LevelIndex = 29;
+                LevelIndex = LevelPickerScreen.NumberOfLevels - 1;
                 _drawFeedBack = true;
                 _feedBackText = "   End of Trial!";
                 return;
@@ -289,7 +289,7 @@ namespace Doodle.Escape.UI
             }
             
             // otherwise rate the level with stars
-            else if (LevelIndex + 1 != 30)
+            else if (LevelIndex + 1 != LevelPickerScreen.NumberOfLevels)
             {
                 drawFeedbackStars(spriteBatch);
             }

@@ -49,7 +49,7 @@ namespace Doodle.Escape.UI.Models
                             bool isTrail = Guide.IsTrialMode;
                             // There are always 30 levels. A saved file holding fewer entries is
                             // padded out by the branches below.
-                            for (int i = 0; i < 30; i++)
+                            for (int i = 0; i < LevelPickerScreen.NumberOfLevels; i++)
                             {
                                 // In trial mode, levels from TrialLevels onward are locked and
                                 // unscored, whatever was saved.
@@ -195,8 +195,8 @@ namespace Doodle.Escape.UI.Models
             /// <summary>
             /// Both arrays must keep length 30 to match the loop in LoadData.
             /// </summary>
-            public string[] _bestNumberOfMoves = new string[30];
-            public bool[] _isUnlocked = new bool[30];
+            public string[] _bestNumberOfMoves = new string[LevelPickerScreen.NumberOfLevels];
+            public bool[] _isUnlocked = new bool[LevelPickerScreen.NumberOfLevels];
         }
     }
 }
