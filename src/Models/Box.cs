@@ -32,7 +32,7 @@ namespace Doodle.Escape.UI.Models
 
         public Rectangle BoundingRectangle
         {
-            get { return new Rectangle((int)_position.X,(int)_position.Y,50,50); } 
+            get { return new Rectangle((int)_position.X,(int)_position.Y,Tile.Width,Tile.Height); } 
         }
 
         public Point PointPosition
@@ -58,11 +58,11 @@ namespace Doodle.Escape.UI.Models
             _previousPosition = _position;
             if (boxMovement.X == 0)
             {
-                _position += (boxMovement * 50);
+                _position += (boxMovement * Tile.Size);
             }
             else if (boxMovement.Y == 0)
             {
-                _position += (boxMovement * 50);
+                _position += (boxMovement * Tile.Size);
             }
         }
 
@@ -85,7 +85,7 @@ namespace Doodle.Escape.UI.Models
         {
             // A box in water is hidden but still keeps its position.
             if (!IsInWater)
-                spriteBatch.Draw(_boxTexture, new Rectangle((int)_position.X, (int)_position.Y, 50, 50), Color.White);
+                spriteBatch.Draw(_boxTexture, new Rectangle((int)_position.X, (int)_position.Y, Tile.Width, Tile.Height), Color.White);
         }
     }
 }

@@ -100,8 +100,7 @@ namespace Doodle.Escape.UI.Models
         // creates an empty starting map for a new level
         private static LevelCreator.CreatorTile[][] createStartCreateMap()
         {
-            // A 16 by 8 grid starting 32 px down. Positions step by Tile.Size, but every tile
-            // rectangle is 50 by 50.
+            // A 16 by 8 grid of tiles starting 32 px down.
             Vector2 _topLeftPoint = new Vector2(0f, 32f);
             int _width = 16;
             int _height = 8;
@@ -118,8 +117,8 @@ namespace Doodle.Escape.UI.Models
                         TilePosition = new Rectangle(
                             (int)(x * Tile.Size.X + _topLeftPoint.X),
                             (int)(y * Tile.Size.Y + _topLeftPoint.Y),
-                            50,
-                            50)
+                            Tile.Width,
+                            Tile.Height)
                     };
                 }
             }

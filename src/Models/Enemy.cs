@@ -47,12 +47,12 @@ namespace Doodle.Escape.UI.Models
 
         public Vector2 VectorPosition
         {
-            get { return new Vector2(_movements[_movementNumber].X * 50 + PositionManager.GameGridStart.X, _movements[_movementNumber].Y * 50 + PositionManager.GameGridStart.Y); }
+            get { return new Vector2(_movements[_movementNumber].X * Tile.Width + PositionManager.GameGridStart.X, _movements[_movementNumber].Y * Tile.Height + PositionManager.GameGridStart.Y); }
         }
 
         public Rectangle BoundingRectangle
         {
-            get { return new Rectangle((int)VectorPosition.X, (int)VectorPosition.Y, 50, 50); }
+            get { return new Rectangle((int)VectorPosition.X, (int)VectorPosition.Y, Tile.Width, Tile.Height); }
         }
 
         public List<Vector2> MovementBin
@@ -305,7 +305,7 @@ namespace Doodle.Escape.UI.Models
 
         public void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(_enemyTexture, new Rectangle((int)VectorPosition.X, (int)VectorPosition.Y, 50, 50), Color.White);
+            spriteBatch.Draw(_enemyTexture, new Rectangle((int)VectorPosition.X, (int)VectorPosition.Y, Tile.Width, Tile.Height), Color.White);
             _timeSpan += gameTime.ElapsedGameTime;
         }
     }

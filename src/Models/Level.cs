@@ -433,10 +433,8 @@ namespace Doodle.Escape.UI.Models
         {
             if (_player != null)
                 throw new NotSupportedException("A level may only have one starting point.");
-            // Positions here use a literal 50-pixel cell, while the tile itself uses Tile.Size;
-            // these only match while Tile.Size stays 50 by 50. For example, x = 2 gives 100 +
-            // _gridStart.X.
-            _start = new Vector2(x*50+_gridStart.X,y*50+_gridStart.Y);
+            // The top left pixel of the cell: x = 2 gives 100 + _gridStart.X.
+            _start = new Vector2(x*Tile.Width+_gridStart.X,y*Tile.Height+_gridStart.Y);
             _player = new Player(_start);
             return new Tile(null, TileCollision.Passable, 0, new Vector2(x, y) * Tile.Size + _gridStart);
         }
@@ -448,7 +446,7 @@ namespace Doodle.Escape.UI.Models
 
             // Records the top-left pixel of the exit cell; ExitTileCollision checks whether the
             // player's rectangle contains this point.
-            _exit = new Vector2(x * 50 + _gridStart.X, y * 50 + _gridStart.Y);
+            _exit = new Vector2(x * Tile.Width + _gridStart.X, y * Tile.Height + _gridStart.Y);
             return new Tile(TextureManager.Exit, TileCollision.Passable, 0, new Vector2(x, y) * Tile.Size + _gridStart);
         }
 
@@ -484,7 +482,7 @@ namespace Doodle.Escape.UI.Models
         private Tile LoadBoxTile(int x, int y)
         {
             // Boxes are separate objects; the tile under them is passable floor.
-            var newPosition = new Vector2(x * 50 + _gridStart.X, y * 50 + _gridStart.Y);
+            var newPosition = new Vector2(x * Tile.Width + _gridStart.X, y * Tile.Height + _gridStart.Y);
             _boxes.Add(new Box(newPosition));
             return new Tile(null, TileCollision.Passable, 0, new Vector2(x, y) * Tile.Size + _gridStart);
         }
@@ -697,10 +695,9 @@ namespace Doodle.Escape.UI.Models
 
         private void CheckBoxWaterCollision(Box box)
         {
-            // Converts a pixel position to a tile index using the fixed 50-pixel cell. For
-            // example, X = _gridStart.X + 120 gives tile 2.
-            var x = (int)((box.VectorPosition.X - _gridStart.X) / (50));
-            var y = (int)((box.VectorPosition.Y - _gridStart.Y) / (50));
+            // Converts a pixel position to a tile index: X = _gridStart.X + 120 gives tile 2.
+            var x = (int)((box.VectorPosition.X - _gridStart.X) / Tile.Width);
+            var y = (int)((box.VectorPosition.Y - _gridStart.Y) / Tile.Height);
 
             //Make sure the box isnt off the level
             if (x < Width && y < Height && x >= 0 && y >= 0)
@@ -754,8 +751,8 @@ namespace Doodle.Escape.UI.Models
         {
             // Casting to int truncates toward zero, so positions just left of or above the grid
             // origin also round to index 0.
-            var x = (int)((position.X - _gridStart.X) / (50));
-            var y = (int)((position.Y - _gridStart.Y) / (50));
+            var x = (int)((position.X - _gridStart.X) / Tile.Width);
+            var y = (int)((position.Y - _gridStart.Y) / Tile.Height);
 
             //Make sure the player isnt off the level
             if (x >= Width || y >= Height || x < 0 || y < 0) return TileCollision.Impassable;
@@ -788,7 +785,7 @@ namespace Doodle.Escape.UI.Models
 
         public Rectangle GetBounds(int x, int y)
         {
-            return new Rectangle(x*50 , y*50 , 50, 50);
+            return new Rectangle(x*Tile.Width , y*Tile.Height , Tile.Width, Tile.Height);
         }
 
         #endregion
@@ -869,7 +866,7 @@ namespace Doodle.Escape.UI.Models
                         // The rectangle is moved by half a cell and the origin set to the texture
                         // centre, so rotating an edge overlay turns it in place inside its own
                         // cell.
-                        spriteBatch.Draw(tileTexture, new Rectangle((int)(_tiles[x, y].Position.X) + 25, (int)(_tiles[x, y].Position.Y) + 25, 50, 50), null, Color.White, _tiles[x, y].Rotation, new Vector2(tileTexture.Width / 2, tileTexture.Height / 2), SpriteEffects.None, 0f);
+                        spriteBatch.Draw(tileTexture, new Rectangle((int)(_tiles[x, y].Position.X) + 25, (int)(_tiles[x, y].Position.Y) + 25, Tile.Width, Tile.Height), null, Color.White, _tiles[x, y].Rotation, new Vector2(tileTexture.Width / 2, tileTexture.Height / 2), SpriteEffects.None, 0f);
                     }
                 }
             }
@@ -881,7 +878,7 @@ namespace Doodle.Escape.UI.Models
                 var tileTexture = tile.Texture;
                 if (tileTexture != null)
                 {
-                    spriteBatch.Draw(tileTexture, new Rectangle((int)(tile.Position.X) + 25, (int)(tile.Position.Y) + 25, 50, 50), null, Color.White, tile.Rotation, new Vector2(tileTexture.Width / 2, tileTexture.Height / 2), SpriteEffects.None, 0f);
+                    spriteBatch.Draw(tileTexture, new Rectangle((int)(tile.Position.X) + 25, (int)(tile.Position.Y) + 25, Tile.Width, Tile.Height), null, Color.White, tile.Rotation, new Vector2(tileTexture.Width / 2, tileTexture.Height / 2), SpriteEffects.None, 0f);
                 }
             }
             #endregion Draw Water Edges

@@ -23,14 +23,14 @@ namespace Doodle.Escape.UI.Models
 
         public Rectangle BoundingRectangle
         {
-            get { return new Rectangle((int)_position.X, (int)_position.Y, 50, 50); }
+            get { return new Rectangle((int)_position.X, (int)_position.Y, Tile.Width, Tile.Height); }
         }
 
         //Moves by the movement in cells, remembering where it was; true when it moved.
         public bool PlayerMove(Vector2 movement)
         {
             _previousPosition = _position;
-            _position += movement * 50;
+            _position += movement * Tile.Size;
             return _position != _previousPosition;
         }
 
