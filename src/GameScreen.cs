@@ -77,11 +77,11 @@ namespace Doodle.Escape.UI
             protected internal set
             {
                 // allows screen to publish event once its exited
-                bool IsBeingExited = isExiting == false && value == true;
+                bool isBeingExited = isExiting == false && value == true;
                 isExiting = value;
 
                 //publish event when leaving active
-                if (IsBeingExited && Exiting != null)
+                if (isBeingExited && Exiting != null)
                     Exiting(this, EventArgs.Empty);
             }
         }

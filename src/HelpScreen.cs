@@ -14,7 +14,7 @@ namespace Doodle.Escape.UI
         Texture2D[] _helpTextures;
         Texture2D _controlLeft;
         Texture2D _controlRight;
-        string _levelText;
+        string _pageText;
         Vector2 _stringPosition;
 
         public HelpScreen()
@@ -89,11 +89,11 @@ namespace Doodle.Escape.UI
         //build the page counter text and place it at the top right
         private void updatePageString()
         {
-            _levelText = String.Format("{0} / {1}", _pageNumber + 1, _numberOfPages);
+            _pageText = String.Format("{0} / {1}", _pageNumber + 1, _numberOfPages);
             // Right-aligned to an 800 px width with a 5 px margin, measured from the actual text
             // such as "1 / 2".
             _stringPosition = new Vector2(800 - (FontManager.GameFont.
-                MeasureString(_levelText).X + 5), 5);
+                MeasureString(_pageText).X + 5), 5);
         }
 
 
@@ -114,7 +114,7 @@ namespace Doodle.Escape.UI
                 PositionManager.ScreenNamePosition, FontManager.GameColor);
 
             // draw the page counter
-            sb.DrawString(FontManager.GameFont, _levelText, _stringPosition, Color.Black);
+            sb.DrawString(FontManager.GameFont, _pageText, _stringPosition, Color.Black);
 
             DrawControls(sb);
 

@@ -345,9 +345,9 @@ namespace Doodle.Escape.UI
             escapeQueued = false;
         }
         
-        public static bool IsButtonClicked(Rectangle positions)
+        public static bool IsButtonClicked(Rectangle position)
         {
-            return IsButtonClicked(new Rectangle[] { positions });
+            return IsButtonClicked(new Rectangle[] { position });
         }
 
         public static bool IsButtonClicked(params Rectangle[] positions)

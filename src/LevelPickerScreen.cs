@@ -32,8 +32,8 @@ namespace Doodle.Escape.UI
         // Rectangle of each level
         private Rectangle[] _levels;
 
-        // Store the level number string
-        private string _levelText;
+        // Store the page number string
+        private string _pageText;
 
         // Position of the level number string
         private Vector2 _stringPosition;
@@ -237,21 +237,21 @@ namespace Doodle.Escape.UI
             for (int i = 0; i < NumberOfLevels; i++)
             {
                 // Slot of this level within its page; the loop is a modulo by the page size.
-                int modi = i;
-                while (modi >= _numberOfLevelsPerPage)
+                int slot = i;
+                while (slot >= _numberOfLevelsPerPage)
                 {
-                    modi -= _numberOfLevelsPerPage;
+                    slot -= _numberOfLevelsPerPage;
                 }
-                Vector2 temp = FontManager.GameFont.MeasureString((i + 1).ToString());
+                Vector2 textSize = FontManager.GameFont.MeasureString((i + 1).ToString());
 
                 _levelPositions[i] = new Vector2(
-                    _levels[modi].Center.X - ((temp.X) / 2.0f),
-                    _levels[modi].Center.Y - ((temp.Y) / 2.0f)
+                    _levels[slot].Center.X - ((textSize.X) / 2.0f),
+                    _levels[slot].Center.Y - ((textSize.Y) / 2.0f)
                     );
                 // Stars sit 2 pixels below the bottom left of the square.
                 _bestPositions[i] = new Vector2(
-                    _levels[modi].X + 2,
-                    _levels[modi].Y + _gridSize.Y + 2
+                    _levels[slot].X + 2,
+                    _levels[slot].Y + _gridSize.Y + 2
                     );
             }
             // Star counts depend on the stored best moves, so they are refreshed whenever
@@ -318,12 +318,12 @@ namespace Doodle.Escape.UI
                         continue;
                     }
 
-                    NewGameScreen newG = new NewGameScreen();
+                    NewGameScreen newGameScreen = new NewGameScreen();
                     // The index is one less than the chosen level, presumably because
                     // LoadNextLevel steps forward by one.
-                    newG.LevelIndex = i + (_pageNumber * _numberOfLevelsPerPage) - 1;
-                    newG.LoadNextLevel();
-                    this.ScreenManager.AddScreen(newG);
+                    newGameScreen.LevelIndex = i + (_pageNumber * _numberOfLevelsPerPage) - 1;
+                    newGameScreen.LoadNextLevel();
+                    this.ScreenManager.AddScreen(newGameScreen);
                     return;
                 }
                 else
@@ -358,10 +358,10 @@ namespace Doodle.Escape.UI
 
         private void updatePageText()
         {
-            _levelText = string.Format("{0} / {1}", _pageNumber + 1, _numberOfPages);
+            _pageText = string.Format("{0} / {1}", _pageNumber + 1, _numberOfPages);
             // Right-aligned 5 pixels from the 800 pixel edge, measured so the text's width is
             // accounted for.
-            _stringPosition = new Vector2(800.0f - (FontManager.GameFont.MeasureString(_levelText).X + 5), 5);
+            _stringPosition = new Vector2(800.0f - (FontManager.GameFont.MeasureString(_pageText).X + 5), 5);
         }
         private void updateStarCounts()
         {
@@ -418,7 +418,7 @@ namespace Doodle.Escape.UI
 
             this.ScreenManager.SpriteBatch.DrawString(
                 FontManager.GameFont,
-                _levelText,
+                _pageText,
                 _stringPosition,
                 Color.Black);
             drawGrid(this.ScreenManager.SpriteBatch);

@@ -12,7 +12,7 @@ namespace Doodle.Escape.UI
         Color _fontColor;
         SpriteFont _font;
         Vector2 _position;
-        string _string;
+        string _stringValue;
 
         public Color FontColor { get { return _fontColor; }
             set {_fontColor = value;}
@@ -26,8 +26,8 @@ namespace Doodle.Escape.UI
             set {_position = value;}
         }
 
-        public string StringValue { get { return _string; }
-            set {_string = value;}
+        public string StringValue { get { return _stringValue; }
+            set {_stringValue = value;}
         }
 
         public event EventHandler<EventArgs> Selected;

@@ -57,12 +57,12 @@ namespace Doodle.Escape.UI.Models
                 _numberOfLevels++;
                 ExtensionMethods.Write<int>(_numberOfLevels, _numberOfLevelsLocation);
                 _level = _numberOfLevels - 1;
-                ExtensionMethods.Write<LevelCreator.CreatorTile[][]>(creatorTilesto2DArray(tiles), _fileLocation);
+                ExtensionMethods.Write<LevelCreator.CreatorTile[][]>(creatorTilesToJaggedArray(tiles), _fileLocation);
 
             }
             else
             {
-                ExtensionMethods.Write<LevelCreator.CreatorTile[][]>(creatorTilesto2DArray(tiles), _fileLocation);
+                ExtensionMethods.Write<LevelCreator.CreatorTile[][]>(creatorTilesToJaggedArray(tiles), _fileLocation);
             }
         }
 
@@ -122,11 +122,11 @@ namespace Doodle.Escape.UI.Models
                     };
                 }
             }
-            return creatorTilesto2DArray(_tiles);
+            return creatorTilesToJaggedArray(_tiles);
         }
 
         // converts a 2d array to a jagged array
-        private static LevelCreator.CreatorTile[][] creatorTilesto2DArray(LevelCreator.CreatorTile[,] _tiles)
+        private static LevelCreator.CreatorTile[][] creatorTilesToJaggedArray(LevelCreator.CreatorTile[,] _tiles)
         {
             // XmlSerializer cannot handle multidimensional arrays, so tiles are stored as rows
             // indexed [y][x].

@@ -13,7 +13,7 @@ namespace Doodle.Escape.UI.Models
         /// Draw adds elapsed time here, and Update sets it back to zero. The caller compares it
         /// with EnemyMovementSpeed to decide when to step.
         /// </summary>
-        public TimeSpan _timeSpan;
+        public TimeSpan TimeSinceStep;
         private int _movementNumber;
         private bool _movingForwards;
         private int _enemyNumber;
@@ -232,7 +232,7 @@ namespace Doodle.Escape.UI.Models
                 else
                 {
                     // Non-looping paths ping-pong: three cells visit 0,1,2,1,0,1 and so on.
-                    bool temp = _movingForwards;
+                    bool wasMovingForwards = _movingForwards;
                     if (_movingForwards)
                     {
                         if (_movementNumber + 1 == _movements.Count)
@@ -257,9 +257,9 @@ namespace Doodle.Escape.UI.Models
                     }
                     // At an end the direction flips without moving. Calling Update again takes the
                     // step in the same tick, so the enemy does not pause for an extra interval.
-                    if (temp != _movingForwards) { Update(); }
+                    if (wasMovingForwards != _movingForwards) { Update(); }
                 }
-                _timeSpan = TimeSpan.Zero;
+                TimeSinceStep = TimeSpan.Zero;
             }
         }
       
@@ -291,7 +291,7 @@ namespace Doodle.Escape.UI.Models
             //Flips it to face in the opposite direction
             _movingForwards = !_movingForwards;
             // Sets the timer to a full movement interval rather than zero.
-            _timeSpan = new TimeSpan(0, 0, (int)EnemyMovementSpeed);
+            TimeSinceStep = new TimeSpan(0, 0, (int)EnemyMovementSpeed);
         }
 
         /// <summary>
@@ -306,7 +306,7 @@ namespace Doodle.Escape.UI.Models
         public void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
             spriteBatch.Draw(_enemyTexture, new Rectangle((int)VectorPosition.X, (int)VectorPosition.Y, Tile.Width, Tile.Height), Color.White);
-            _timeSpan += gameTime.ElapsedGameTime;
+            TimeSinceStep += gameTime.ElapsedGameTime;
         }
     }
 }

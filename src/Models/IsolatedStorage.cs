@@ -33,46 +33,46 @@ namespace Doodle.Escape.UI.Models
                         using (var reader = new StreamReader(stream))
                         {
                             XmlSerializer serializer = new XmlSerializer(typeof(LevelInformation));
-                            LevelInformation temp;
+                            LevelInformation savedInformation;
                             // A file that cannot be read, such as one cut short by a close during a
                             // write, is read as all defaults too.
                             try
                             {
-                                temp = (reader.EndOfStream) ? new LevelInformation() : (LevelInformation)serializer.Deserialize(reader);
+                                savedInformation = (reader.EndOfStream) ? new LevelInformation() : (LevelInformation)serializer.Deserialize(reader);
                             }
                             catch
                             {
-                                temp = new LevelInformation();
+                                savedInformation = new LevelInformation();
                             }
 
 
-                            bool isTrail = Guide.IsTrialMode;
+                            bool isTrial = Guide.IsTrialMode;
                             // There are always 30 levels. A saved file holding fewer entries is
                             // padded out by the branches below.
                             for (int i = 0; i < LevelPickerScreen.NumberOfLevels; i++)
                             {
                                 // In trial mode, levels from TrialLevels onward are locked and
                                 // unscored, whatever was saved.
-                                if (i >= PuzzleGame.TrialLevels && isTrail)
+                                if (i >= PuzzleGame.TrialLevels && isTrial)
                                 {
                                     _levelInformation._bestNumberOfMoves[i] = "N/A";
                                     _levelInformation._isUnlocked[i] = false;
                                 }
-                                else if (i < temp._bestNumberOfMoves.Length)
+                                else if (i < savedInformation._bestNumberOfMoves.Length)
                                 {
                                     // "N/A" means no score. An empty or null saved value becomes
                                     // "N/A".
-                                    _levelInformation._bestNumberOfMoves[i] = (temp._bestNumberOfMoves[i] == "" || temp._bestNumberOfMoves[i] == null ) ? "N/A" : temp._bestNumberOfMoves[i];
+                                    _levelInformation._bestNumberOfMoves[i] = (savedInformation._bestNumberOfMoves[i] == "" || savedInformation._bestNumberOfMoves[i] == null ) ? "N/A" : savedInformation._bestNumberOfMoves[i];
                                     // A level is unlocked if it is the first level, the previous
                                     // level has a score, or it was saved as unlocked.
-                                    _levelInformation._isUnlocked[i] = (i == 0 || _levelInformation._bestNumberOfMoves[i - 1] != "N/A" || temp._isUnlocked[i]);
+                                    _levelInformation._isUnlocked[i] = (i == 0 || _levelInformation._bestNumberOfMoves[i - 1] != "N/A" || savedInformation._isUnlocked[i]);
                                 }
                                 else
                                 {
                                     _levelInformation._bestNumberOfMoves[i] = "N/A";
                                     // Past the saved length, only the level directly after the
                                     // last saved one can inherit an unlock.
-                                    _levelInformation._isUnlocked[i] = (i == temp._bestNumberOfMoves.Length && temp._isUnlocked[i - 1] || i == 0);
+                                    _levelInformation._isUnlocked[i] = (i == savedInformation._bestNumberOfMoves.Length && savedInformation._isUnlocked[i - 1] || i == 0);
                                 }
                             }
                             _dataLoaded = true;

@@ -149,9 +149,9 @@ namespace Doodle.Escape.UI.Models
                     //adding it
                     _enemies.Add(new Enemy(0));
                     //give the new one the same movement as the second last one
-                    foreach (var enemy in _enemies[_enemies.Count-2].MovementBin)
+                    foreach (var movement in _enemies[_enemies.Count-2].MovementBin)
                     {
-                        _enemies[_enemies.Count-1].AddMovement(enemy);
+                        _enemies[_enemies.Count-1].AddMovement(movement);
                     }
 
                     //do the recursion!
@@ -454,7 +454,7 @@ namespace Doodle.Escape.UI.Models
         /// The first tile of an enemy number creates the enemy, and each later tile with that
         /// number is added to its movement points, in grid scan order (row by row).
         /// </summary>
-        private Tile LoadEnemyTile(int x, int y, int _enemyNumber)
+        private Tile LoadEnemyTile(int x, int y, int enemyNumber)
         {
             //loops through the enemies creater
             if (_enemies.Count > 0)
@@ -462,7 +462,7 @@ namespace Doodle.Escape.UI.Models
                 foreach (var enemy in _enemies)
                 {
                     //if they have the same enemy number then we keep the movement bin the same but create the new point
-                    if (enemy.EnemyNumber == _enemyNumber)
+                    if (enemy.EnemyNumber == enemyNumber)
                     {
                         // Points are stored in tile coordinates, not pixels.
                         enemy.AddMovement(new Vector2(x, y));
@@ -473,7 +473,7 @@ namespace Doodle.Escape.UI.Models
             }
 
             //the  enemy didnt exit we need to add a new one
-            _enemies.Add(new Enemy(_enemyNumber));
+            _enemies.Add(new Enemy(enemyNumber));
             _enemies[_enemies.Count-1].AddMovement(new Vector2(x,y));
 
             return new Tile(null, TileCollision.Passable, 0, new Vector2(x, y) * Tile.Size + _gridStart);
@@ -581,7 +581,7 @@ namespace Doodle.Escape.UI.Models
             {
                 // Each enemy steps only after its own timer passes Enemy.EnemyMovementSpeed; any
                 // box it then overlaps is reported to it.
-                if (enemy._timeSpan.TotalSeconds > Enemy.EnemyMovementSpeed)
+                if (enemy.TimeSinceStep.TotalSeconds > Enemy.EnemyMovementSpeed)
                 {
                     enemy.Update();
                     foreach (var box in _boxes)
@@ -595,7 +595,7 @@ namespace Doodle.Escape.UI.Models
             }
         }
 
-        private void CheckForCollisions(Vector2 Movement)
+        private void CheckForCollisions(Vector2 movement)
         {
             // The move is counted up front and taken back if a wall or a blocked box undoes it, so
             // only completed moves are counted.
@@ -608,7 +608,7 @@ namespace Doodle.Escape.UI.Models
                 return;
             }
 
-            if (BoxCollision(Movement))
+            if (BoxCollision(movement))
             {
                 NumberOfMoves -= 1;
                 return;
@@ -654,7 +654,7 @@ namespace Doodle.Escape.UI.Models
             return false;
         }
 
-        private bool BoxCollision(Vector2 Movement)
+        private bool BoxCollision(Vector2 movement)
         {
             foreach (var box in _boxes)
             {
@@ -662,7 +662,7 @@ namespace Doodle.Escape.UI.Models
                 if (_player.BoundingRectangle.Contains(box.PointPosition) && !box.IsInWater)
                 {
                     //try to move the object
-                    box.BoxMove(Movement);
+                    box.BoxMove(movement);
 
                     //move it if it is on water
                     CheckBoxWaterCollision(box);
