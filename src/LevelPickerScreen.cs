@@ -198,8 +198,8 @@ namespace Doodle.Escape.UI
                 // x + width < 800
                 pos.X += (_gridSize.X + _gridPadding.X);
                 // Wraps when the next square would pass 800 less the padding. With a 30 start, 75
-                // squares and 20 padding, x runs 30, 125, ... 600; the step to 695 fails 695 + 75
-                // > 780, so 7 squares fit a row.
+                // squares and 20 padding, x runs 30, 125, ... 695; the step to 790 fails 790 + 75
+                // > 780, so 8 squares fit a row.
                 if (pos.X + _gridSize.X > (800.0f - _gridPadding.X))
                 {
                     // Only the first wrap sets the row width; later rows are assumed to be the
@@ -227,7 +227,7 @@ namespace Doodle.Escape.UI
             // A zero product means no row ever wrapped, so the whole set of 30 levels falls on one
             // page instead of dividing by zero.
             _numberOfLevelsPerPage = _xWidth * _yHeight == 0 ? NumberOfLevels : _xWidth * _yHeight;
-            // Rounds up: 30 levels at 3 rows of 7 gives 21 per page, so 30 / 21 = 1 with a
+            // Rounds up: 30 levels at 3 rows of 8 gives 24 per page, so 30 / 24 = 1 with a
             // remainder and 2 pages.
             _numberOfPages = ((NumberOfLevels % _numberOfLevelsPerPage == 0) ? NumberOfLevels / _numberOfLevelsPerPage : (NumberOfLevels / _numberOfLevelsPerPage) + 1);
         }
