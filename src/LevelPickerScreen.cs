@@ -35,7 +35,7 @@ namespace Doodle.Escape.UI
         // Store the page number string
         private string _pageText;
 
-        // Position of the level number string
+        // Position of the page number string
         private Vector2 _stringPosition;
         // Size of each square
         private readonly Vector2 _gridSize;
